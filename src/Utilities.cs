@@ -33,11 +33,22 @@ namespace AccoreConsoleDemo
                // Every running process with the same executable name is killed, not only ones this
                // tool started.
                foreach (Process p in proc)
-                   p.Kill();
+               {
+                   try
+                   {
+                       p.Kill();
+                   }
+                   catch (Exception)
+                   {
+                       // One that has exited meanwhile or belongs to another user is left as it is.
+                   }
+                   p.Dispose();
+               }
 
                // Both paths are quoted so paths containing spaces stay single arguments.
                string arguments = string.Format("/i \"{0}\" /s \"{1}\" /l en-US", drawingFilePath, scriptFilePath);
 
+               StringBuilder output = new StringBuilder();
                Process process = new Process();
                process.StartInfo.FileName = ApplicationPath;
                process.StartInfo.Arguments = arguments;
@@ -53,16 +64,24 @@ namespace AccoreConsoleDemo
                    process.StartInfo.UseShellExecute = false;
                    process.StartInfo.CreateNoWindow = true;
                    process.StartInfo.RedirectStandardOutput = true;
+                   // The output is read as it comes, so a full pipe can't stall the process and the
+                   // wait below stays the limit.
+                   process.OutputDataReceived += (sender, e) => { lock (output) if (e.Data != null) output.AppendLine(e.Data); };
                }
                
                process.Start();
-               // This returns once the wait elapses even if the process is still running.
-               process.WaitForExit(maxWaitInMilliSeconds);
+               if (Properties.Settings.Default.HideConsoleWindow)
+                   process.BeginOutputReadLine();
+               // This returns once the wait elapses even if the process is still running, and then
+               // the output read so far is logged; after an exit, the second wait lets the last
+               // output arrive.
+               if (process.WaitForExit(maxWaitInMilliSeconds))
+                   process.WaitForExit();
 
                // Standard output is only redirected when the console is hidden, so reading it in
                // the visible mode would throw.
                if (Properties.Settings.Default.HideConsoleWindow)
-                   LogOutput(process.StandardOutput.ReadToEnd());
+                   lock (output) LogOutput(output.ToString());
                else
                    LogOutput("Console output not available if \"Hide Console Window\" setting is unchecked.");
            });
@@ -137,6 +156,7 @@ namespace AccoreConsoleDemo
                 {
                     mValue = mRegKeyValue.ToString();
                 }
+                mRegKey.Close();
             }
 
             // Empty when either the subkey or the named value is missing.

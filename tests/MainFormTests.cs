@@ -36,6 +36,14 @@ namespace AccoreConsoleDemo.Tests
             }
         }
 
+        static string WriteScript(string path, string text)
+        {
+            Directory.CreateDirectory(Path.GetDirectoryName(path));
+            File.WriteAllText(path, "#!/bin/sh\n" + text);
+            System.Diagnostics.Process.Start("chmod", "+x \"" + path + "\"").WaitForExit();
+            return path;
+        }
+
         [Fact]
         public void RunShowsTheConsoleOutputForTheDrawingAndEachCommand()
         {
@@ -43,6 +51,16 @@ namespace AccoreConsoleDemo.Tests
             Assert.Contains("\"/tmp/my drawings/plan.dwg\"", output);
             Assert.Contains("LINE", output);
             Assert.Contains("ZOOM E", output);
+        }
+
+        [Fact]
+        public void RunPastTheMaximumWaitLogsTheOutputSoFar()
+        {
+            string console = WriteScript(Path.Combine(TempPath, "slow", "accoreconsole.exe"),
+                "echo started\nexec sleep 10 2>/dev/null\n");
+            Properties.Settings.Default.HideConsoleWindow = true;
+            Assert.True(Utilities.RunAccoreconsoleApp(console, "plan.dwg", "script.scr", 1000).Join(5000));
+            Assert.Equal("started" + Environment.NewLine, Utilities.GetLogText());
         }
 
         [Fact]
@@ -62,10 +80,8 @@ namespace AccoreConsoleDemo.Tests
         [Fact]
         public void OpenHandsThePathToTheShell()
         {
-            string viewer = Path.Combine(TempPath, "viewer.sh"), mark = viewer + ".mark";
-            Directory.CreateDirectory(TempPath);
-            File.WriteAllText(viewer, "#!/bin/sh\ntouch '" + mark + "'\n");
-            System.Diagnostics.Process.Start("chmod", "+x \"" + viewer + "\"").WaitForExit();
+            string mark = Path.Combine(TempPath, "viewer.mark");
+            string viewer = WriteScript(Path.Combine(TempPath, "viewer.sh"), "touch '" + mark + "'\n");
             using (MainForm form = new MainForm())
             {
                 form.Show();
