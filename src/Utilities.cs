@@ -78,8 +78,8 @@ namespace AccoreConsoleDemo
                if (process.WaitForExit(maxWaitInMilliSeconds))
                    process.WaitForExit();
 
-               // Standard output is only redirected when the console is hidden, so reading it in
-               // the visible mode would throw.
+               // Standard output is only redirected when the console is hidden, so the visible mode
+               // has none to log.
                if (Properties.Settings.Default.HideConsoleWindow)
                    lock (output) LogOutput(output.ToString());
                else
