@@ -124,7 +124,6 @@ namespace AccoreConsoleDemo
 
         internal static string GetAcad2013InstallPath()
         {
-            string mAcadInstallPath = string.Empty;
             string mKey = string.Empty;
             string mAcadVersion = string.Empty;
             string mAcadLocation = string.Empty;
