@@ -115,7 +115,7 @@ namespace AccoreConsoleDemo
             }
             catch
             {
-                // Any failure to delete is swallowed and reported as false; the callers shown here
+                // Any failure to delete is swallowed and reported as false; its callers
                 // ignore the result.
                 return false;
             }
